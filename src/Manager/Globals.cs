@@ -23,6 +23,7 @@ namespace Manager
         public const string constRegTCfv = "";
         public const string constRegPreviousVisit = "TCpv";
         public const string constRegTCpv = "";
+        public const string constRegBeaconUrl = "TCbu";
 
         public const string constRegRoot = @"Software\bririlix software\Automation Workshop";
 

@@ -100,7 +100,7 @@ namespace Manager.Analytics
                 uriParameters.Add("utmac", TrackingAccount);
                 uriParameters.Add("utmcc", AnalyticsSession.GenerateCookieValue());
 
-                RequestUrlAsync(BeaconUrlSsl, uriParameters, tempUserAgent);
+                RequestUrlAsync(MyRegistry.ReadOptionGlobal(Globals.constRegBeaconUrl, BeaconUrlSsl), uriParameters, tempUserAgent);
             }
             catch (Exception)
             {
