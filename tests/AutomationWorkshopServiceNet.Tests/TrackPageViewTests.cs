@@ -38,6 +38,7 @@ namespace AutomationWorkshopServiceNet.Tests
                 HttpListenerRequest request = context.Request;
                 context.Response.Close();
 
+                Assert.Equal("4.3", request.QueryString["utmwv"]);
                 Assert.Equal("Main page", request.QueryString["utmdt"]);
                 Assert.Equal("/main?x=1", request.QueryString["utmp"]);
                 Assert.EndsWith("-x64-registered", request.UserAgent);

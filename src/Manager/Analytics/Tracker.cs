@@ -89,7 +89,7 @@ namespace Manager.Analytics
                 // throw here.
                 Dictionary<string, string> uriParameters = new Dictionary<string, string>();
 
-                uriParameters.Add("AnalyticsVersion", AnalyticsVersion);
+                uriParameters.Add("utmwv", AnalyticsVersion);
                 uriParameters.Add("utmn", GenerateUtmn());
                 uriParameters.Add("utmhn", Hostname);
                 uriParameters.Add("utmcs", CharacterSet);
