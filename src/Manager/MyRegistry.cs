@@ -25,14 +25,14 @@ namespace Manager
         {
             String keyPath = Globals.constRegRoot;
             // An empty subkey writes straight under the root key; a null subkey throws here.
-            if ((subKey_p.Length > 0))
+            if (subKey_p.Length > 0)
             {
                 keyPath = keyPath + @"\" + subKey_p;
             }
 
             RegistryKey subKey;
 
-            if ((currentUser))
+            if (currentUser)
             {
                 // CreateSubKey opens the key or creates any missing part of the path; under
                 // LocalMachine this can throw without write access, and writes do not catch it.
@@ -80,7 +80,7 @@ namespace Manager
             try
             {
                 RegistryKey subKey2;
-                if ((currentUser))
+                if (currentUser)
                 {
                     subKey2 = Registry.CurrentUser.OpenSubKey(subKey);
                 }
@@ -89,7 +89,7 @@ namespace Manager
                     subKey2 = Registry.LocalMachine.OpenSubKey(subKey);
                 }
 
-                if ((subKey2 == null))
+                if (subKey2 == null)
                 {
                     return defaultValue;
                 }
@@ -117,13 +117,13 @@ namespace Manager
             try
             {
                 String keyPath = Globals.constRegRoot;
-                if ((subKey_p.Length > 0))
+                if (subKey_p.Length > 0)
                 {
                     keyPath = keyPath + @"\" + subKey_p;
                 }
 
                 RegistryKey subKey;
-                if ((currentUser))
+                if (currentUser)
                 {
                     subKey = Registry.CurrentUser.OpenSubKey(keyPath);
                 }
@@ -132,7 +132,7 @@ namespace Manager
                     subKey = Registry.LocalMachine.OpenSubKey(keyPath);
                 }
 
-                if ((subKey == null))
+                if (subKey == null)
                 {
                     return defaultValue;
                 }
@@ -185,14 +185,14 @@ namespace Manager
         private static void WriteOption_LocalRegistry(String name, bool value, String subKey_p, bool currentUser)
         {
             String keyPath = Globals.constRegRoot;
-            if ((subKey_p.Length > 0))
+            if (subKey_p.Length > 0)
             {
                 keyPath = keyPath + @"\" + subKey_p;
             }
 
             RegistryKey subKey;
 
-            if ((currentUser))
+            if (currentUser)
             {
                 subKey = Registry.CurrentUser.CreateSubKey(keyPath);
             }
@@ -234,13 +234,13 @@ namespace Manager
             try
             {
                 String keyPath = Globals.constRegRoot;
-                if ((subKey_p.Length > 0))
+                if (subKey_p.Length > 0)
                 {
                     keyPath = keyPath + @"\" + subKey_p;
                 }
 
                 RegistryKey subKey;
-                if ((currentUser))
+                if (currentUser)
                 {
                     subKey = Registry.CurrentUser.OpenSubKey(keyPath);
                 }
@@ -249,7 +249,7 @@ namespace Manager
                     subKey = Registry.LocalMachine.OpenSubKey(keyPath);
                 }
 
-                if ((subKey == null))
+                if (subKey == null)
                 {
                     return defaultValue;
                 }
@@ -259,7 +259,7 @@ namespace Manager
                     // A non-DWORD value makes the unboxing throw, which falls back to the default.
                     int res = (Int32)subKey.GetValue(name, defaultValue ? 1 : 0);
 
-                    return ((res == 0) ? false : true);
+                    return res != 0;
                 }
             }
             catch (Exception ex)
@@ -300,14 +300,14 @@ namespace Manager
         private static void WriteOption_LocalRegistry(String name, int value, String subKey_p, bool currentUser)
         {
             String keyPath = Globals.constRegRoot;
-            if ((subKey_p.Length > 0))
+            if (subKey_p.Length > 0)
             {
                 keyPath = keyPath + @"\" + subKey_p;
             }
 
             RegistryKey subKey;
 
-            if ((currentUser))
+            if (currentUser)
             {
                 subKey = Registry.CurrentUser.CreateSubKey(keyPath);
             }
@@ -348,13 +348,13 @@ namespace Manager
             try
             {
                 String keyPath = Globals.constRegRoot;
-                if ((subKey_p.Length > 0))
+                if (subKey_p.Length > 0)
                 {
                     keyPath = keyPath + @"\" + subKey_p;
                 }
 
                 RegistryKey subKey;
-                if ((currentUser))
+                if (currentUser)
                 {
                     subKey = Registry.CurrentUser.OpenSubKey(keyPath);
                 }
@@ -363,7 +363,7 @@ namespace Manager
                     subKey = Registry.LocalMachine.OpenSubKey(keyPath);
                 }
 
-                if ((subKey == null))
+                if (subKey == null)
                 {
                     return defaultValue;
                 }
@@ -413,14 +413,14 @@ namespace Manager
         private static void WriteOption_LocalRegistry(String name, byte[] value, String subKey_p, bool currentUser)
         {
             String keyPath = Globals.constRegRoot;
-            if ((subKey_p.Length > 0))
+            if (subKey_p.Length > 0)
             {
                 keyPath = keyPath + @"\" + subKey_p;
             }
 
             RegistryKey subKey;
 
-            if ((currentUser))
+            if (currentUser)
             {
                 subKey = Registry.CurrentUser.CreateSubKey(keyPath);
             }
@@ -466,13 +466,13 @@ namespace Manager
             try
             {
                 String keyPath = Globals.constRegRoot;
-                if ((subKey_p.Length > 0))
+                if (subKey_p.Length > 0)
                 {
                     keyPath = keyPath + @"\" + subKey_p;
                 }
 
                 RegistryKey subKey;
-                if ((currentUser))
+                if (currentUser)
                 {
                     subKey = Registry.CurrentUser.OpenSubKey(keyPath);
                 }
@@ -481,7 +481,7 @@ namespace Manager
                     subKey = Registry.LocalMachine.OpenSubKey(keyPath);
                 }
 
-                if ((subKey == null))
+                if (subKey == null)
                 {
                     return defaultValue;
                 }

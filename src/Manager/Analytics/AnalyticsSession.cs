@@ -15,7 +15,7 @@ namespace Manager.Analytics
         {
             // The cookie is built once and cached, so every page view in this process sends the
             // same visit times and visitor id.
-            if ((cookie == null))
+            if (cookie == null)
             {
                 cookie = string.Format(CultureInfo.InvariantCulture,
                     "__utma=1.{0}.{1}.{2}.{3}.{4};+__utmz=1.{3}.1.1.utmcsr=(direct)|utmccn=(direct)|utmcmd=(none);"
@@ -88,12 +88,12 @@ namespace Manager.Analytics
         /// </summary>
         internal static int GetVisitTime()
         {
-            return (ToUnixTime(DateTime.UtcNow));
+            return ToUnixTime(DateTime.UtcNow);
         }
 
         internal static int GetSessionCount()
         {
-            return (sessionCount);
+            return sessionCount;
         }
     }
 }

@@ -32,12 +32,8 @@ namespace Manager.Analytics
             // The user agent is the OS platform and version joined to the product version plus an
             // architecture suffix; the registration status is appended per request.
             UserAgent = String.Format("{0}/{1}",
-                (Environment.OSVersion.Platform.ToString()
-                 + Environment.OSVersion.Version.ToString()
-                 )
-                ,
-                (Globals.constProductVersion + (Globals.IsWindowsX32() ? "-x86" : "-x64"))
-                                                        );
+                Environment.OSVersion.Platform.ToString() + Environment.OSVersion.Version.ToString(),
+                Globals.constProductVersion + (Globals.IsWindowsX32() ? "-x86" : "-x64"));
 
             // This overrides the fixed language set above with the current UI culture name.
             Language = CultureInfo.CurrentUICulture.Name;
@@ -80,7 +76,7 @@ namespace Manager.Analytics
             {
                 string tempUserAgent = UserAgent;
 
-                if ((registrationStatus != null))
+                if (registrationStatus != null)
                 {
                     tempUserAgent += registrationStatus;
                 }
@@ -120,7 +116,7 @@ namespace Manager.Analytics
             }
 
             // delete last '&' symbol
-            if ((tempUrl[tempUrl.Length - 1] == '&'))
+            if (tempUrl[tempUrl.Length - 1] == '&')
             {
                 tempUrl.Remove(tempUrl.Length - 1, 1);
             }
@@ -141,7 +137,7 @@ namespace Manager.Analytics
             {
                 HttpWebRequest webRequest = result.AsyncState as HttpWebRequest;
 
-                if ((webRequest != null))
+                if (webRequest != null)
                 {
                     // The response is disposed at once to free the connection; its content is not
                     // used.
