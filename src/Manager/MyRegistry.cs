@@ -101,9 +101,8 @@ namespace Manager
                     return (String)subKey2.GetValue(name, defaultValue);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.GetType();
                 // Possibly a security exception, go with default value
             }
 
@@ -142,9 +141,8 @@ namespace Manager
                     return (String)subKey.GetValue(name, defaultValue);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.GetType();
                 // Possibly a security exception, go with default value
             }
 
@@ -262,9 +260,8 @@ namespace Manager
                     return res != 0;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.GetType();
                 // Possibly a security exception, go with default value
             }
 
@@ -375,9 +372,8 @@ namespace Manager
                     return (Int32)subKey.GetValue(name, defaultValue);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.GetType();
                 // Possibly a security exception, go with default value
             }
 
@@ -488,14 +484,11 @@ namespace Manager
 
                 using (subKey)
                 {
-                    // Each read is repeated; only the second result is returned.
-                    subKey.GetValue(name, defaultValue);
-                    return (byte[])(subKey.GetValue(name, defaultValue));
+                    return (byte[])subKey.GetValue(name, defaultValue);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.GetType();
                 // Possibly a security exception, go with default value
             }
 

@@ -128,7 +128,7 @@ namespace Manager.Analytics
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
             request.UserAgent = userAgent;
 
-            IAsyncResult result = request.BeginGetResponse(FinishWebRequest, request);
+            request.BeginGetResponse(FinishWebRequest, request);
         }
 
         private static void FinishWebRequest(IAsyncResult result)
