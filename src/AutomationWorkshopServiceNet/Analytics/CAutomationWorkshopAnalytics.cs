@@ -18,9 +18,9 @@ namespace AutomationWorkshopServiceNet.Analytics
   public class CAutomationWorkshopAnalytics : IAutomationWorkshopAnalytics
   {
 
-      public int TrackPageView(ref int result, ref String errorText, String pageTitle, String pageUrl, string rs)
+      public int TrackPageView(ref int result, ref String errorText, String pageTitle, String pageUrl, string registrationStatus)
       {
-          Tracker.TrackPageView(pageTitle, pageUrl, rs);
+          Tracker.TrackPageView(pageTitle, pageUrl, registrationStatus);
           return 777;
       }
   }

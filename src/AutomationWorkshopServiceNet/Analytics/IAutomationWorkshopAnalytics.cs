@@ -10,6 +10,6 @@ namespace AutomationWorkshopServiceNet.Analytics
   [ComVisible(true)]
   public interface IAutomationWorkshopAnalytics
   {
-      int TrackPageView(ref int result, ref String errorText, String pageTitle, String pageUrl, string rs);
+      int TrackPageView(ref int result, ref String errorText, String pageTitle, String pageUrl, string registrationStatus);
   }
 }
