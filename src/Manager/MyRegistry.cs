@@ -13,7 +13,7 @@ namespace Manager
     static class MyRegistry
     {
         /// <summary>
-        /// This flag is set and restored around writes by callers; none of the methods shown read
+        /// This flag is set and restored around writes by callers; no method of this class reads
         /// it.
         /// </summary>
         public static bool temporarlyDisableErrors = false;
